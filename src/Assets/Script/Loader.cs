@@ -13,6 +13,6 @@ public class Loader : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        loader.value = Mathf.Lerp(0, 1, Time.deltaTime);
+        loader.value = Mathf.Lerp(loader.value, 1, Time.deltaTime);
     }
 }
