@@ -1,6 +1,6 @@
 // The start. It does Unity's part and no more: it builds the game scene in code, as the editor's scene would hold
 // it (objects, components, wired fields, prefabs, UI buttons with their listeners), then reads one command a line
-// from standard input: click NAME, frames N, key K N, tilt X N, tap, drag DX DY, put PREFAB X DZ, show.
+// from standard input: click NAME (then a frame), frames N, key K N, tilt X N, tap, drag DX DY, put PREFAB X DZ, show.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -249,6 +249,7 @@ public static class Program
                 if (b == null)
                     return $"no active button {a[1]}\n";
                 b.onClick.Invoke();
+                Engine.Frames(1);
                 break;
             case "frames":
                 Engine.Frames(int.Parse(a[1]));
@@ -293,10 +294,14 @@ public static class Program
     static string show()
     {
         IEnumerable<GameObject> active = Engine.objects.Where(o => o.activeInHierarchy);
+        Renderer player = GameObject.FindWithTag("Player").GetComponent<Renderer>();
         return $"panels: {string.Join(" ", panels.Where(p => p.activeInHierarchy).Select(p => p.name))}\n" +
             $"texts: {string.Join(" | ", active.Select(o => o.GetComponent<TextMeshProUGUI>()).Where(t => t != null && t.enabled).Select(t => t.gameObject.name + "=" + t.text.Replace("\n", " ")))}\n" +
             $"sliders: {string.Join(" ", active.Select(o => o.GetComponent<Slider>()).Where(s => s != null).Select(s => $"{s.gameObject.name}={s.value:0.###}"))}\n" +
             $"save: {JsonUtility.ToJson(GameData.instance)}\n" +
-            $"player: {GameObject.FindWithTag("Player").transform.position} timeScale: {Time.timeScale:0.###}\n";
+            $"objects: {string.Join(" ", active.Where(o => o.tag != "Untagged" && o.tag != "Player").Select(o => o.name + o.transform.position))}\n" +
+            $"player: {player.transform.position} colour: {player.material.color.r:0.#} {player.material.color.g:0.#} {player.material.color.b:0.#} " +
+            $"mesh: {player.GetComponent<MeshFilter>().mesh?.name} timeScale: {Time.timeScale:0.###}\n" +
+            $"preview facing: {GameObject.FindObjectOfType<PlayerDemo>()?.transform.forward}\n";
     }
 }
