@@ -99,6 +99,15 @@ public class RuleTests : GameTest
         Assert.Equal(thing == "monster" ? "Damage" : null, Copy(thing).GetComponent<Animator>()?.state);
     }
 
+    [Fact]
+    public void ACrashInSlowMotionResetsTheTime()
+    {
+        Run("click Play\nput obstacle 0 1.1\nclick Scope\nframes 60");
+        Assert.True(Player.collisionFlag);
+        Assert.Equal(1, Time.timeScale);
+        Assert.False(CamControls.firstPersonFlag || Active("ScopeView"));
+    }
+
     [Theory]
     [InlineData(ShowResult.Skipped)]
     [InlineData(ShowResult.Failed)]
