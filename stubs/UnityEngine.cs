@@ -183,7 +183,7 @@ namespace UnityEngine
         }
         public Transform root => up is null ? this : up.root;
         public Transform GetChild(int index) => children[index];
-        public Vector3 forward => rotation * new Vector3(0, 0, 1);
+        public Vector3 forward => rotation * Vector3.forward;
         public void Translate(Vector3 v, Space space = Space.Self) => position += space == Space.World ? v : rotation * v;
         public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
         public void Rotate(Vector3 axis, float angle) => rotation = rotation * Quaternion.AngleAxis(angle, axis);
