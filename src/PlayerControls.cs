@@ -132,7 +132,7 @@ public class PlayerControls : MonoBehaviour
 
     private void increaseSpeed()
     {
-        if(transform.position.z%300 <= 1.0f && forwardSpeed <= 200)
+        if(transform.position.z%300 <= 1.0f && forwardSpeed <= 2000)
         {
             forwardSpeed +=75f;
         }

@@ -74,7 +74,7 @@ public class JobTests : GameTest
     {
         Run("click Play\nframes 60");
         Vector3 p = Player.transform.position;
-        Assert.True(p.z > 5 && p.x == 0);
+        Assert.True(p.z > 5 && p.x == 0 && Player.forwardSpeed > 1000);
         Assert.Equal(p.z, Find("SkyDome").transform.position.z);
         Assert.NotEqual(0, Find("SkyDome").GetComponent<Renderer>().material.mainTextureOffset.x);
         Run("key d 30");
@@ -134,7 +134,9 @@ public class JobTests : GameTest
     [Fact]
     public void Job07_TheRocketSpeedsUpAndProtectsForItsDuration()
     {
-        Run("click Play\nframes 10\nput rocket 0 5\nframes 20");
+        Run("click Play\nframes 10");
+        float speed = Player.forwardSpeed;
+        Run("put rocket 0 5\nframes 20");
         Material skin = Player.GetComponent<Renderer>().material;
         Assert.True(Player.rocketFlag && Active("Propeller") && Active("RocketStatus"));
         Assert.Equal(3200, Player.forwardSpeed);
@@ -145,7 +147,7 @@ public class JobTests : GameTest
         Assert.True(fill > 0.2f && fill < 0.8f);
         Run("frames 180");
         Assert.False(Player.rocketFlag || Active("RocketStatus"));
-        Assert.Equal((1000, 1, 0), (Player.forwardSpeed, skin.color.r, skin.color.b));
+        Assert.Equal((speed, 1, 0), (Player.forwardSpeed, skin.color.r, skin.color.b));
     }
 
     [Fact]
@@ -265,6 +267,9 @@ public class JobTests : GameTest
         Run("frames 1");
         Assert.Equal((77, "77"), (GameData.instance.coin, Text("MoneyText")));
         Assert.Contains("\"coin\":77", Saved);
+        SceneManager.LoadScene("Game");
+        Run("frames 1\nclick Shop\nclick Ad");
+        Assert.Contains("\"coin\":77,\"cash\":3", Encoding.ASCII.GetString(PlayGamesPlatform.Instance.SavedGame.saves["gameData"]));
     }
 
     [Fact]

@@ -15,7 +15,7 @@ public class GoogleServices : MonoBehaviour
     public TextMeshProUGUI moneyShop;
     public TextMeshProUGUI cashShop;
     public static bool signInFlag = true;
-    bool cloudFlag;
+    static bool cloudFlag;
     bool saveFlag;
     static Action<bool> pf;
     public static GoogleServices instance { get; private set; }
@@ -185,6 +185,7 @@ public class GoogleServices : MonoBehaviour
                 string savedData = Encoding.ASCII.GetString(data);
                 JsonUtility.FromJsonOverwrite(savedData, GameData.instance);
             }
+            cloudFlag = true;
             saveLocal();
             updateUI();
         }
