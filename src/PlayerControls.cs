@@ -44,7 +44,7 @@ public class PlayerControls : MonoBehaviour
     void Start()
     {
         gameManager = FindObjectOfType<GameManager>();
-        Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
         getSelectedSkin(GameData.instance.cubeSkin);
         applySkin(selectedSkin, selectedTex, selectedColor);
     }
