@@ -54,10 +54,10 @@ public abstract class GameTest
     protected static string Saved => PlayerPrefs.GetString("gameData");
 }
 
-public class JobTests : GameTest
+public class PlayTests : GameTest
 {
     [Fact]
-    public void Job01_PlayStartsARunWithTheTutorialOnTheFirstRunOnly()
+    public void PlayStartsARunWithTheTutorialOnTheFirstRunOnly()
     {
         Run("click Play\nframes 1");
         Assert.True(Active("ScorePanel") && Active("MoneyPanel") && Active("ScopePanel") && !Active("StartPanel"));
@@ -70,7 +70,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job02_TheRunnerMovesForwardAndSteersUntilItLeavesTheTrack()
+    public void TheRunnerMovesForwardAndSteersUntilItLeavesTheTrack()
     {
         Run("click Play\nframes 60");
         Vector3 p = Player.transform.position;
@@ -88,7 +88,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job03_TheNextTrackSetIsPlacedAheadAndPassedOnesAreDestroyed()
+    public void TheNextTrackSetIsPlacedAheadAndPassedOnesAreDestroyed()
     {
         Run("click Play\nput obstacle 5 10\nframes 400");
         Assert.True(Player.transform.position.z > 100);
@@ -97,7 +97,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job04_ScoreIsAThirdOfTheDistanceAndANewHighScoreIsSavedAndReported()
+    public void ScoreIsAThirdOfTheDistanceAndANewHighScoreIsSavedAndReported()
     {
         Run("click Play\nframes 120");
         string score = (Player.transform.position.z / 3).ToString("0");
@@ -108,7 +108,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job05_CoinsCountInTheRunAndGoIntoTheWallet()
+    public void CoinsCountInTheRunAndGoIntoTheWallet()
     {
         Run("click Play\nput coin 0 10\nput coin 0 12\nframes 60");
         Assert.Equal("2", Text("RunMoney"));
@@ -119,7 +119,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job06_AnObstacleEndsTheRunAndTheSceneReloadsWithTheWalletKept()
+    public void AnObstacleEndsTheRunAndTheSceneReloadsWithTheWalletKept()
     {
         GameData.instance.coin = 5;
         Restart();
@@ -132,7 +132,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job07_TheRocketSpeedsUpAndProtectsForItsDuration()
+    public void TheRocketSpeedsUpAndProtectsForItsDuration()
     {
         Run("click Play\nframes 10");
         float speed = Player.forwardSpeed;
@@ -151,7 +151,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job08_TheMagnetPullsCoinsAtTheSideIntoThePlayer()
+    public void TheMagnetPullsCoinsAtTheSideIntoThePlayer()
     {
         Run("click Play\nframes 10\nput coin 6 25\nframes 90");
         Assert.Equal("0", Text("RunMoney"));
@@ -161,7 +161,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job09_TheGunFiresAMissilePerAmmoOfItsLevel()
+    public void TheGunFiresAMissilePerAmmoOfItsLevel()
     {
         GameData.instance.gun = 1;
         Restart();
@@ -179,7 +179,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job10_TheScopeSlowsTimeAndTheLaserOpensAGate()
+    public void TheScopeSlowsTimeAndTheLaserOpensAGate()
     {
         Run("click Play\nframes 10\nput gate 0 60\nclick Scope");
         Assert.True(Time.timeScale < 0.052f);
@@ -193,7 +193,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job11_ShopUpgradesAPowerUpWithCoinsAndRefusesWhenShort()
+    public void ShopUpgradesAPowerUpWithCoinsAndRefusesWhenShort()
     {
         GameData.instance.coin = 1000;
         Restart();
@@ -213,7 +213,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job12_SkinsAreBoughtSelectedAndKept()
+    public void SkinsAreBoughtSelectedAndKept()
     {
         GameData.instance.coin = 5000;
         Restart();
@@ -237,7 +237,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job13_CashComesFromPurchasesAndAWatchedAd()
+    public void CashComesFromPurchasesAndAWatchedAd()
     {
         Run("click Shop\nclick Buy1");
         Run("click Cash");
@@ -254,7 +254,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job14_TheLocalSaveAndThenTheCloudSaveAreLoaded()
+    public void TheLocalSaveAndThenTheCloudSaveAreLoaded()
     {
         PlayerPrefs.SetString("gameData", "{\"coin\":42}");
         SceneManager.LoadScene("Game");
@@ -273,7 +273,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job15_GooglePlaySignsInAtTheStartAndOutOnExit()
+    public void GooglePlaySignsInAtTheStartAndOutOnExit()
     {
         Assert.True(Social.localUser.authenticated);
         Run("click Exit");
@@ -284,7 +284,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job16_SettingsShowTheStoredVolume()
+    public void SettingsShowTheStoredVolume()
     {
         Run("click Settings");
         Assert.True(Active("SettingsPanel") && !Active("StartPanel"));
@@ -297,7 +297,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job17_TheLoadingSliderMovesEachFrame()
+    public void TheLoadingSliderMovesEachFrame()
     {
         Slider loader = Find("Loading").GetComponent<Slider>();
         float before = loader.value;
